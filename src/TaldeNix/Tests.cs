@@ -44,6 +44,10 @@ internal static class Tests {
       Check(scan.Rows.Any(x => x.Section == "메모리" && x.Field == "규격 / 형태"), "RAM modules detected");
       Check(scan.Rows.Any(x => x.Section == "SSD · HDD"), "storage detected");
       Check(!scan.Rows.Any(x => x.Section == "파워") && !scan.Report().Contains("[파워"), "power section removed from inventory and report");
+      // The report lists every scanned section and the checklist, and query notices come after
+      // the checklist.
+      var report = scan.Report(); var partial = new Snapshot(); partial.Errors.Add("Win32_BIOS: notice"); var partialReport = partial.Report();
+      Check(scan.Rows.All(x => report.Contains("[" + x.Section + "]")) && report.Contains(Hardware.Checklist) && partialReport.IndexOf("조회 안내: Win32_BIOS") > partialReport.IndexOf(Hardware.Checklist), "report sections, checklist, then notices");
       File.WriteAllText(Path.Combine(dir, "hardware.txt"), scan.Report(), new System.Text.UTF8Encoding(true));
 
       // Each style is applied at the minimum window size to cover the tightest layout, and each
@@ -59,6 +63,10 @@ internal static class Tests {
         Check(form.BackColor == Theme.All[i].Background, "style applied");
         form.TestRender(scan, Path.Combine(dir, $"style-{i}.png"));
       }
+      // Choosing a level of the opacity submenu sets the window's opacity and the submenu's text.
+      var opacity = SolreNia.WindowAppearance.OpacityMenu(form, "TaldeNix", true);
+      opacity.DropDownItems[3].PerformClick();
+      Check(Math.Abs(form.Opacity - 0.7) < 0.001 && opacity.Text == "창 투명도 · 30%", "opacity 30% gives 0.7");
       form.Close();
       File.WriteAllText(Path.Combine(dir, "result.txt"), $"PASS: {count} assertions. Live WMI/DXGI scan and UI render completed.");
     } catch (Exception ex) {
