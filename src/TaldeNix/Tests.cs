@@ -43,6 +43,7 @@ internal static class Tests {
       Check(scan.Rows.Any(x => x.Section == "CPU"), "CPU detected");
       Check(scan.Rows.Any(x => x.Section == "메모리" && x.Field == "규격 / 형태"), "RAM modules detected");
       Check(scan.Rows.Any(x => x.Section == "SSD · HDD"), "storage detected");
+      Check(scan.Rows.Any(x => x.Section == "그래픽카드" && x.Field == "모델"), "graphics card model from DXGI");
       Check(!scan.Rows.Any(x => x.Section == "파워") && !scan.Report().Contains("[파워"), "power section removed from inventory and report");
       // The report lists every scanned section and the checklist, and query notices come after
       // the checklist.
