@@ -42,8 +42,8 @@ namespace SolreNia {
             };
             b.FlatAppearance.BorderSize = 0;
             b.Click += (s, e) => action();
-            // Buttons docked Right stack leftward in the order they are added, so the close button
-            // is the rightmost.
+            // Of the controls docked Right, the one added last sits nearest the edge, so the close
+            // button is the rightmost.
             chrome.Controls.Add(b);
         }
 
@@ -68,8 +68,10 @@ namespace SolreNia {
             };
             help.FlatAppearance.BorderSize = 0;
             help.Click += (s, a) => SupportCenter.Show(this);
-            // The help button is added after the window buttons, so it sits to their left.
+            // The help button is added after the window buttons and moved just behind the title in
+            // docking order, so it sits to their left.
             chrome.Controls.Add(help);
+            chrome.Controls.SetChildIndex(help, 1);
             SupportCenter.Attach(this);
             // The chrome panel is added only at load time, after the controls of the derived form,
             // which affects how docking is ordered.

@@ -56,6 +56,9 @@ internal static class Tests {
       using var form = new MainWindow(true);
       form.Show();
       Application.DoEvents();
+      // The help button sits left of the window buttons, and the close button is the rightmost.
+      var caption = form.Controls.Cast<Control>().First(c => "brinozo.chrome".Equals(c.Tag)).Controls.Cast<Control>().ToList();
+      Check(caption.First(c => c.Text == "지원 · F1").Right <= caption.First(c => c.Text == "—").Left && caption.Max(c => c.Right) == caption.First(c => c.Text == "×").Right, "help button left of the window buttons");
       form.Size = form.MinimumSize;
       for (int i = 0; i < Theme.All.Length; i++) {
         form.Styles.SelectStyle(i);
