@@ -46,15 +46,15 @@ public static class Hardware {
   /// Codes are SMBIOS memory types. Any other code, including 0, maps to Unknown, and Compare then
   /// holds its verdict back.
   /// </summary>
-  public static string TypeName(ulong n) => n switch {20=>"DDR",21 or 22=>"DDR2",24=>"DDR3",26=>"DDR4",27=>"LPDDR",28=>"LPDDR2",29=>"LPDDR3",30=>"LPDDR4",34=>"DDR5",35=>"LPDDR5",_=>"확인 불가"};
-  public static string FormName(ulong n) => n==8?"DIMM":n==12?"SO-DIMM":"확인 불가";
-  public static string Bus(ulong n) => n switch {1=>"SCSI",3=>"ATA",7=>"USB",8=>"RAID (하위 연결 확인 필요)",10=>"SAS",11=>"SATA",15=>"가상 디스크",16=>"Storage Spaces",17=>"NVMe",_=>"확인 불가"};
-  public static string Media(ulong n) => n switch {3=>"HDD",4=>"SSD",5=>"SCM",_=>"확인 불가"};
+  public static string TypeName(ulong n) => n switch {20=>"DDR",21 or 22=>"DDR2",24=>"DDR3",26=>"DDR4",27=>"LPDDR",28=>"LPDDR2",29=>"LPDDR3",30=>"LPDDR4",34=>"DDR5",35=>"LPDDR5",_=>Unknown};
+  public static string FormName(ulong n) => n==8?"DIMM":n==12?"SO-DIMM":Unknown;
+  public static string Bus(ulong n) => n switch {1=>"SCSI",3=>"ATA",7=>"USB",8=>"RAID (하위 연결 확인 필요)",10=>"SAS",11=>"SATA",15=>"가상 디스크",16=>"Storage Spaces",17=>"NVMe",_=>Unknown};
+  public static string Media(ulong n) => n switch {3=>"HDD",4=>"SSD",5=>"SCM",_=>Unknown};
   /// <summary>
   /// Binary units, for example 8589934592 / 1073741824 = 8 GiB. Zero means not reported, not an
   /// empty size.
   /// </summary>
-  public static string Bytes(ulong n) => n==0?"확인 불가":(n/1073741824.0).ToString("0.##")+" GiB";
+  public static string Bytes(ulong n) => n==0?Unknown:(n/1073741824.0).ToString("0.##")+" GiB";
   /// <summary>
   /// Missing properties or null values become an empty string instead of throwing.
   /// </summary>
@@ -115,13 +115,13 @@ public static class Hardware {
   }
   public static string Compare(IEnumerable<string> types, IEnumerable<string> forms, string type, string form) {
     // Duplicates are removed, so several identical modules count as a single generation and form.
-    var types2 = types.Distinct().ToArray(); var forms2 = forms.Distinct().ToArray();
+    var distinctTypes = types.Distinct().ToArray(); var distinctForms = forms.Distinct().ToArray();
     // Unknown or empty always wins over any match, so the result is never reported as matching
     // without data.
-    if (types2.Length == 0 || forms2.Length == 0 || types2.Contains(Unknown) || forms2.Contains(Unknown))
+    if (distinctTypes.Length == 0 || distinctForms.Length == 0 || distinctTypes.Contains(Unknown) || distinctForms.Contains(Unknown))
       return "판정 보류 · 현재 메모리 규격을 확인할 수 없습니다. 보드 설명서를 확인하세요.";
     // Any installed generation or form that differs from the planned one counts as a mismatch.
-    if (types2.Any(x => x != type) || forms2.Any(x => x != form))
+    if (distinctTypes.Any(x => x != type) || distinctForms.Any(x => x != form))
       return "규격 불일치 · 현재 장착 메모리와 DDR 세대 또는 모듈 형태가 다릅니다. 구매 전 보드 지원 규격을 확인하세요.";
     return "기본 규격 일치 · 호환 확정은 아닙니다. 용량·속도·ECC/버퍼·QVL·BIOS와 빈 슬롯을 추가 확인하세요.";
   }
@@ -136,7 +136,7 @@ internal static class Gpu {
   /// Reads the COM vtable: the first pointer is the table, and slot × pointer size is the method
   /// entry.
   /// </summary>
-  static T Method<T>(IntPtr p, int slot) { return (T)(object)Marshal.GetDelegateForFunctionPointer(Marshal.ReadIntPtr(Marshal.ReadIntPtr(p), slot * IntPtr.Size), typeof(T)); }
+  static T Method<T>(IntPtr p, int slot) { return Marshal.GetDelegateForFunctionPointer<T>(Marshal.ReadIntPtr(Marshal.ReadIntPtr(p), slot * IntPtr.Size)); }
   public static List<Tuple<string, ulong>> Read() {
     var list = new List<Tuple<string, ulong>>();
     var id = new Guid("7b7166ec-21c7-44ae-b21a-c9ae321ae369"); IntPtr factory;
