@@ -9,7 +9,7 @@ using System.Windows.Forms;
 using System.Linq;
 using SolreNia;
 namespace TaldeNix{public sealed class MainWindow:SlimForm{
- Color blue=Color.FromArgb(35,92,224),ink=Color.FromArgb(27,44,73);
+ Color accent=Color.FromArgb(35,92,224),ink=Color.FromArgb(27,44,73);
  internal StylePicker Styles;
  readonly ListBox nav=new ListBox();
  readonly ListView rows=new ListView();
@@ -23,7 +23,7 @@ namespace TaldeNix{public sealed class MainWindow:SlimForm{
  public MainWindow(bool test=false){
   Text="이노스마이첵  v1.0.5";Size=new Size(1260,820);MinimumSize=new Size(980,680);StartPosition=FormStartPosition.CenterScreen;
   Font=new Font("맑은 고딕",10);BackColor=Color.FromArgb(244,247,252);ForeColor=ink;Icon=Icon.ExtractAssociatedIcon(Application.ExecutablePath);
-  var top=new Panel{Dock=DockStyle.Top,Height=110,BackColor=blue,Padding=new Padding(28,16,28,14)};
+  var top=new Panel{Dock=DockStyle.Top,Height=110,BackColor=accent,Padding=new Padding(28,16,28,14)};
   top.Controls.Add(new Label{Text="이노스마이첵",Font=new Font(Font.FontFamily,24,FontStyle.Bold),ForeColor=Color.White,Dock=DockStyle.Top,Height=48});
   top.Controls.Add(new Label{Text="내 PC를 알고, 알맞게 업그레이드하세요.",ForeColor=Color.White,Dock=DockStyle.Bottom,Height=28});
   top.Controls.Add(new PromoPanel{Width=350,BackColor=Color.White});
@@ -35,7 +35,7 @@ namespace TaldeNix{public sealed class MainWindow:SlimForm{
   nav.Items.AddRange(new object[]{"전체 요약","CPU","메모리","메인보드","그래픽카드","SSD · HDD","구매 전 체크"});
   // Index is -1 when the list is empty, so nothing is drawn. The selected row uses the accent
   // colour at alpha 35 as its background.
-  nav.DrawItem+=(sender,e)=>{if(e.Index<0)return;bool active=(e.State&DrawItemState.Selected)!=0;using(var b=new SolidBrush(active?Color.FromArgb(35,blue):nav.BackColor))e.Graphics.FillRectangle(b,e.Bounds);TextRenderer.DrawText(e.Graphics,Convert.ToString(nav.Items[e.Index]),nav.Font,new Rectangle(e.Bounds.X+20,e.Bounds.Y,e.Bounds.Width-20,e.Bounds.Height),active?blue:ink,TextFormatFlags.VerticalCenter);};
+  nav.DrawItem+=(sender,e)=>{if(e.Index<0)return;bool active=(e.State&DrawItemState.Selected)!=0;using(var b=new SolidBrush(active?Color.FromArgb(35,accent):nav.BackColor))e.Graphics.FillRectangle(b,e.Bounds);TextRenderer.DrawText(e.Graphics,Convert.ToString(nav.Items[e.Index]),nav.Font,new Rectangle(e.Bounds.X+20,e.Bounds.Y,e.Bounds.Width-20,e.Bounds.Height),active?accent:ink,TextFormatFlags.VerticalCenter);};
   nav.SelectedIndexChanged+=(s,e)=>Render();
   content.Dock=DockStyle.Fill;content.Padding=new Padding(24,10,24,10);
   title.Dock=DockStyle.Top;title.Height=44;title.Font=new Font(Font.FontFamily,18,FontStyle.Bold);
@@ -55,11 +55,11 @@ namespace TaldeNix{public sealed class MainWindow:SlimForm{
   Controls.Add(center);Controls.Add(bottom);Controls.Add(toolbar);Controls.Add(top);
   // The style callback updates the accent and text colours used by the owner-drawn nav, so the nav
   // is invalidated to repaint with them.
-  nav.SelectedIndex=0;Styles=new StylePicker(this,"TaldeNix",test,t=>{blue=t.Accent;ink=t.Text;verdict.ForeColor=t.Accent;nav.Invalidate();});toolbar.Controls.Add(Styles);Styles.Restore();
+  nav.SelectedIndex=0;Styles=new StylePicker(this,"TaldeNix",test,t=>{accent=t.Accent;ink=t.Text;verdict.ForeColor=t.Accent;nav.Invalidate();});toolbar.Controls.Add(Styles);Styles.Restore();
   // In test mode no automatic scan runs; TestRender supplies data instead.
   if(!test)Shown+=async(s,e)=>await Scan();
  }
- void Link(FlowLayoutPanel p,string text,string url){var l=new LinkLabel{Text=text,AutoSize=true,LinkColor=blue,Font=new Font(Font.FontFamily,9),Margin=new Padding(2,0,12,0)};l.LinkClicked+=(s,e)=>{try{Process.Start(url);}catch(Exception ex){MessageBox.Show(this,ex.Message,"브라우저 열기 실패");}};p.Controls.Add(l);}
+ void Link(FlowLayoutPanel p,string text,string url){var l=new LinkLabel{Text=text,AutoSize=true,LinkColor=accent,Font=new Font(Font.FontFamily,9),Margin=new Padding(2,0,12,0)};l.LinkClicked+=(s,e)=>{try{Process.Start(url);}catch(Exception ex){MessageBox.Show(this,ex.Message,"브라우저 열기 실패");}};p.Controls.Add(l);}
  void ConfigureButton(Button b,string text,EventHandler click){b.Text=text;b.Size=new Size(140,38);b.BackColor=Color.White;b.FlatStyle=FlatStyle.Flat;b.FlatAppearance.BorderColor=Color.FromArgb(209,220,236);b.Margin=new Padding(0,0,12,0);b.Click+=click;}
  void BuildCheck(){
   var row=new FlowLayoutPanel{Dock=DockStyle.Top,Height=48};
@@ -70,7 +70,7 @@ namespace TaldeNix{public sealed class MainWindow:SlimForm{
   // construction.
   ramType.SelectedIndex=1;ramForm.SelectedIndex=0;row.Controls.Add(ramType);row.Controls.Add(ramForm);
   ramType.SelectedIndexChanged+=(s,e)=>Compare();ramForm.SelectedIndexChanged+=(s,e)=>Compare();
-  verdict.Dock=DockStyle.Top;verdict.Height=74;verdict.ForeColor=blue;
+  verdict.Dock=DockStyle.Top;verdict.Height=74;verdict.ForeColor=accent;
   var guide=new TextBox{Dock=DockStyle.Fill,Multiline=true,ReadOnly=true,ScrollBars=ScrollBars.Vertical,BorderStyle=BorderStyle.None,BackColor=BackColor,Text=
    "메모리: DDR 세대, DIMM/SO-DIMM, ECC/버퍼 여부, 슬롯 수, 모듈당 용량, CPU·보드 지원 속도와 QVL을 확인하세요. 같은 규격이어도 혼용 및 XMP/EXPO 동작은 보장되지 않습니다.\r\n\r\n"+
    "CPU: 정확한 메인보드 모델·리비전의 CPU 지원 목록과 필요한 BIOS 버전을 확인하세요. 소켓 이름만으로 호환을 확정할 수 없습니다.\r\n\r\n"+
