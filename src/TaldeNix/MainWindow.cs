@@ -71,12 +71,7 @@ namespace TaldeNix{public sealed class MainWindow:SlimForm{
   ramType.SelectedIndex=1;ramForm.SelectedIndex=0;row.Controls.Add(ramType);row.Controls.Add(ramForm);
   ramType.SelectedIndexChanged+=(s,e)=>Compare();ramForm.SelectedIndexChanged+=(s,e)=>Compare();
   verdict.Dock=DockStyle.Top;verdict.Height=74;verdict.ForeColor=accent;
-  var guide=new TextBox{Dock=DockStyle.Fill,Multiline=true,ReadOnly=true,ScrollBars=ScrollBars.Vertical,BorderStyle=BorderStyle.None,BackColor=BackColor,Text=
-   "메모리: DDR 세대, DIMM/SO-DIMM, ECC/버퍼 여부, 슬롯 수, 모듈당 용량, CPU·보드 지원 속도와 QVL을 확인하세요. 같은 규격이어도 혼용 및 XMP/EXPO 동작은 보장되지 않습니다.\r\n\r\n"+
-   "CPU: 정확한 메인보드 모델·리비전의 CPU 지원 목록과 필요한 BIOS 버전을 확인하세요. 소켓 이름만으로 호환을 확정할 수 없습니다.\r\n\r\n"+
-   "SSD/HDD: M.2는 외형입니다. NVMe/SATA 지원, 2242/2280 등 길이, 남는 포트·슬롯, 레인 공유를 보드 설명서에서 확인하세요. 장착된 디스크만으로 빈 슬롯 수는 알 수 없습니다.\r\n\r\n"+
-   "그래픽카드: PCIe 슬롯, 케이스 길이·두께, 파워 정격과 보조전원 커넥터를 확인하세요.\r\n\r\n"+
-   "이 결과는 현재 PC가 보고한 정보입니다. 부품 구매 전 제조사 지원 목록 확인이 필요하며, 자동 호환 보증이나 실시간 클럭 측정은 제공하지 않습니다."};
+  var guide=new TextBox{Dock=DockStyle.Fill,Multiline=true,ReadOnly=true,ScrollBars=ScrollBars.Vertical,BorderStyle=BorderStyle.None,BackColor=BackColor,Text=Hardware.Checklist};
   check.Controls.Add(guide);check.Controls.Add(verdict);check.Controls.Add(row);
  }
  async Task Scan(){
@@ -100,7 +95,7 @@ namespace TaldeNix{public sealed class MainWindow:SlimForm{
   Compare();
   // "전체 요약" shows every row; other sections show only rows whose Section equals the nav text. Rows
   // whose value contains "확인 불가" are drawn in a muted orange.
-  rows.BeginUpdate();rows.Items.Clear();if(data!=null){Func<Entry,bool> match=x=>section=="전체 요약"||x.Section==section;foreach(var e in data.Rows.Where(match)){var item=new ListViewItem(new[]{e.Device,e.Field,e.Value,e.Source});if(e.Value.Contains("확인 불가"))item.ForeColor=Color.FromArgb(160,94,30);rows.Items.Add(item);}}
+  rows.BeginUpdate();rows.Items.Clear();if(data!=null){foreach(var e in data.Rows.Where(x=>section=="전체 요약"||x.Section==section)){var item=new ListViewItem(new[]{e.Device,e.Field,e.Value,e.Source});if(e.Value.Contains(Hardware.Unknown))item.ForeColor=Color.FromArgb(160,94,30);rows.Items.Add(item);}}
   rows.EndUpdate();FitColumns();
  }
  /// <summary>
