@@ -1,20 +1,22 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using SolreNia;
 
 namespace TaldeNix {
     internal sealed class Theme {
-        public readonly string Name; public readonly System.Drawing.Color Accent, Background, Surface, Text, Border;
+        public readonly string Name; public readonly Color Accent, Background, Surface, Text, Border;
         private Theme(string name, string accent, string background, string surface, string text, string border) {
-            Name = name; Accent = System.Drawing.ColorTranslator.FromHtml(accent); Background = System.Drawing.ColorTranslator.FromHtml(background);
-            Surface = System.Drawing.ColorTranslator.FromHtml(surface); Text = System.Drawing.ColorTranslator.FromHtml(text);
-            Border = System.Drawing.ColorTranslator.FromHtml(border);
+            Name = name; Accent = ColorTranslator.FromHtml(accent); Background = ColorTranslator.FromHtml(background);
+            Surface = ColorTranslator.FromHtml(surface); Text = ColorTranslator.FromHtml(text);
+            Border = ColorTranslator.FromHtml(border);
         }
         /// <summary>
         /// Themes not named here fall back to a white caption.
         /// </summary>
-        public System.Drawing.Color Caption { get { return Name == "테크" ? System.Drawing.ColorTranslator.FromHtml("#143D79") : Name == "귀여운" ? Accent : Name == "오피스" ? System.Drawing.ColorTranslator.FromHtml("#E5E7EB") : Name == "베이직" ? System.Drawing.ColorTranslator.FromHtml("#F3EEDf") : System.Drawing.Color.White; } }
-        public System.Drawing.Color CaptionText { get { return Name == "테크" || Name == "귀여운" ? System.Drawing.Color.White : Text; } }
+        public Color Caption { get { return Name == "테크" ? ColorTranslator.FromHtml("#143D79") : Name == "귀여운" ? Accent : Name == "오피스" ? ColorTranslator.FromHtml("#E5E7EB") : Name == "베이직" ? ColorTranslator.FromHtml("#F3EEDF") : Color.White; } }
+        public Color CaptionText { get { return Name == "테크" || Name == "귀여운" ? Color.White : Text; } }
         public override string ToString() { return Name; }
         public static readonly Theme[] All = new[] {
             new Theme("오피스", "#66717F", "#F0F1F3", "#FFFFFF", "#303842", "#CDD5DF"),
@@ -35,11 +37,11 @@ namespace TaldeNix {
             // final loop value.
             for (var i = 0; i < Theme.All.Length; i++) { var n = i; menu.Items.Add(Theme.All[i].Name, null, (_, __) => SelectStyle(n)); }
             // The opacity submenu shares this menu but keeps its own state and file.
-            menu.Items.Add(SolreNia.WindowAppearance.OpacityMenu(owner, app, testing));
+            menu.Items.Add(WindowAppearance.OpacityMenu(owner, app, testing));
             // Frame does nothing before the window handle exists, so the current style is
             // reapplied once the handle is created.
             owner.HandleCreated += (_, __) => SelectStyle(SelectedIndex);
-            Click += (_, __) => menu.Show(this, new System.Drawing.Point(0, Height));
+            Click += (_, __) => menu.Show(this, new Point(0, Height));
         }
         public void Restore() {
             var saved = 0;
@@ -52,7 +54,7 @@ namespace TaldeNix {
             // Out-of-range values are clamped. For example, 7 selects index 4 and -3 selects index
             // 0.
             SelectedIndex = Math.Max(0, Math.Min(Theme.All.Length - 1, n));
-            var t = Theme.All[SelectedIndex]; owner.BackColor = t.Background; SolreNia.WindowAppearance.Frame(owner, t.Border, t.Caption, t.CaptionText); Paint(owner, t);
+            var t = Theme.All[SelectedIndex]; owner.BackColor = t.Background; WindowAppearance.Frame(owner, t.Border, t.Caption, t.CaptionText); ApplyColors(owner, t);
             Text = "스타일 · " + t.Name + " ▾"; menu.BackColor = t.Surface; menu.ForeColor = t.Text;
             // The match is by text, so only the theme item with the chosen name is checked.
             foreach (ToolStripMenuItem item in menu.Items) item.Checked = item.Text == t.Name;
@@ -62,7 +64,7 @@ namespace TaldeNix {
             if (!testing) { try { Directory.CreateDirectory(Path.GetDirectoryName(path)); File.WriteAllText(path, SelectedIndex.ToString()); } catch { } }
             owner.Invalidate(true);
         }
-        private static void Paint(Control parent, Theme t) {
+        private static void ApplyColors(Control parent, Theme t) {
             foreach (Control child in parent.Controls) {
                 // Controls tagged with this value keep their own colours, along with all their
                 // children.
@@ -71,7 +73,7 @@ namespace TaldeNix {
                 // Bold labels are shown in the accent colour.
                 child.ForeColor = child is Label && child.Font.Bold ? t.Accent : t.Text;
                 var button = child as Button; if (button != null) button.FlatAppearance.BorderColor = t.Border;
-                Paint(child, t);
+                ApplyColors(child, t);
             }
         }
         protected override void Dispose(bool disposing) { if (disposing) menu.Dispose(); base.Dispose(disposing); }
