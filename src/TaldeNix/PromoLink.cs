@@ -63,7 +63,7 @@ namespace TaldeNix {
                     total = 0;
                     for (var i = 0; i < parts.Length; i++) {
                         var family = i == 0 ? emoji : korean;
-                        using (var font = new Font(family, size, i == 1 || i == 3 ? FontStyle.Bold : 0, GraphicsUnit.Pixel)) {
+                        using (var font = new Font(family, size, i == 1 || i == 3 ? FontStyle.Bold : FontStyle.Regular, GraphicsUnit.Pixel)) {
                             // The emoji part is not measured. Its width is taken as 1.5 * size.
                             widths[i] = i == 0 ? size * 1.5f : e.Graphics.MeasureString(parts[i], font, PointF.Empty, format).Width;
                             total += widths[i];
@@ -84,9 +84,9 @@ namespace TaldeNix {
                     for (var i = 0; i < parts.Length; i++) {
                         using (var path = new GraphicsPath())
                         using (var fill = new SolidBrush(Color.FromArgb(alpha, i == 3 ? Color.FromArgb(53, 104, 192) : Color.FromArgb(104, 113, 127)))) {
-                            // Style 1 is Bold. It must match the FontStyle used in measuring, or
-                            // the parts would overlap or gap.
-                            path.AddString(parts[i], i == 0 ? emoji : korean, i == 1 || i == 3 ? 1 : 0, size, new PointF(x, y), format);
+                            // The style must match the FontStyle used in measuring, or the parts
+                            // would overlap or gap.
+                            path.AddString(parts[i], i == 0 ? emoji : korean, (int)(i == 1 || i == 3 ? FontStyle.Bold : FontStyle.Regular), size, new PointF(x, y), format);
                             // Each glyph path is gathered into the mask so the shimmer lights only
                             // the letters.
                             e.Graphics.FillPath(fill, path); mask.AddPath(path, false);
